@@ -1,0 +1,7 @@
+namespace BotTangoSerial
+{
+    public enum SerialCommunicationType
+    {
+        Serial
+    }
+}

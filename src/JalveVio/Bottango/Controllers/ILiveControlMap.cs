@@ -1,0 +1,7 @@
+namespace JalveVio.Bottango.Controllers
+{
+    public interface ILiveControlMap
+    {
+        IAnimatable animatable { get; }
+    }
+}

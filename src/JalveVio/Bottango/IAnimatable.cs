@@ -1,0 +1,7 @@
+namespace JalveVio.Bottango
+{
+    public interface IAnimatable
+    {
+        AnimatableDriver GetAnimatableDriver();
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalveVio.Bottango
+{
+    public interface IAnimatableDriverTarget
+    {
+        AnimatableDriver GetAnimatableDriver();
+    }
+}

@@ -1,0 +1,10 @@
+using BotTangoSerial;
+
+namespace JalveVio.Bottango
+{
+    public interface IMovementPostProcessor
+    {
+        IHardwareEffector Leader { get; }
+        IHardwareEffector Follower { get; }
+    }
+}

@@ -415,11 +415,11 @@ namespace JalveVio.Bottango.Articulation
                 if (key is IKChain)
                 {
                     ArticulationJoint root = (key as IKChain).rootJoint;
-                    // Here the clone and the original are the same key, so the original IKChain's
-                    // references are being reassigned.
-                    if (root != null && inputOutputRemapDepot.ContainsKey(root)) (key as IKChain).rootJoint = inputOutputRemapDepot[root] as ArticulationJoint;
+                    // The original's references are read and the clone's are reassigned, so the
+                    // original IKChain keeps pointing at the original parts.
+                    if (root != null && inputOutputRemapDepot.ContainsKey(root)) (inputOutputRemapDepot[key] as IKChain).rootJoint = inputOutputRemapDepot[root] as ArticulationJoint;
                     Structure tip = (key as IKChain).TipPoint;
-                    if (tip != null && inputOutputRemapDepot.ContainsKey(tip)) (key as IKChain).TipPoint = inputOutputRemapDepot[tip] as Structure;
+                    if (tip != null && inputOutputRemapDepot.ContainsKey(tip)) (inputOutputRemapDepot[key] as IKChain).TipPoint = inputOutputRemapDepot[tip] as Structure;
                 }
             }
             foreach (Part key in inputOutputRemapDepot.Keys)

@@ -625,7 +625,7 @@ public static class StudioExport
                                     {
                                         dataString += "\n";
                                     }
-                                    result.AddResult(dataString, serialCurve.StartTime, false);
+                                    result.AddResult(dataString, time, false);
                                 }
                             }
                         }

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BotTangoSerial;
 using JalveVio.Bottango;
 using JalveVio.Bottango.Articulation;
+using JalveVio.Bottango.Controllers;
 using JalveVio.Bottango.UI;
 using JalveVio.Core;
 
@@ -35,11 +37,13 @@ ArticulationJoint elbowCopy = (ArticulationJoint)depot.GetAllChildParts(shoulder
 Console.WriteLine("copied Shoulder's motor: " + shoulderCopy.motorLink.motor.Name + " (now " + scene.shoulderMotor.jointLinks.Count + " links), copied Elbow's motor is the copy: " + (elbowCopy.motorLink.motor != scene.elbowMotor) + ", Arm IK root still Shoulder: " + (scene.arm.rootJoint == scene.shoulder));
 Console.WriteLine("undo: " + ((MultipleCommandWrapper)StudioUndo.Instance.undoStack.Last()).name);
 
-Console.WriteLine("== Delete the selection, after the prompt ==");
+Console.WriteLine("== Delete the copies and the Gripper, after the prompt ==");
+StudioSelectionManager.Instance.PartSelectionSet.SetSelection(new List<ISelectable>() { shoulderCopy, scene.gripper });
 depot.DeleteAllSelectedParts();
 Console.WriteLine("prompt: " + scene.modal.shownModal.title + " parts before confirming: " + depot.GetAllParts().Count);
 scene.modal.Confirm();
 Console.WriteLine("parts after: " + Names(depot.GetAllParts()) + ", Shoulder Motor links: " + scene.shoulderMotor.jointLinks.Count + ", undo: " + ((MultipleCommandWrapper)StudioUndo.Instance.undoStack.Last()).name);
+Console.WriteLine("controller effectors: " + scene.controller.effectors.Count + ", Wrist Motor followers: " + scene.wristMotor.postProcessorsAsLeader.Count + ", live control maps: " + ControlSchemeManager.Instance.controlSchemes[0].controlMaps.Count);
 
 Console.WriteLine("== Jog to home ==");
 scene.elbow.GetAnimatableDriver().value = 0.6f;
@@ -61,7 +65,15 @@ Console.Write("setup:\n" + StudioExport.GetSetupCommandString(scene.ExportConfig
 Console.WriteLine("clip of " + StudioExport.GetAnimationDurationInMs(scene.clip) + " ms:");
 Console.Write(StudioExport.GetAnimationCommandString(scene.clip, controllersToEffectors[scene.controller], scene.controller, false));
 Console.Write("loop return:\n" + StudioExport.GetAnimationLoopCommandString(scene.clip, controllersToEffectors[scene.controller], scene.controller, false));
+scene.metaData.communicationTypeMetaData.sharedSerialAPIMetadata.allowSyncCurves = true;
+Console.Write("with sync curves:\n" + StudioExport.GetAnimationCommandString(scene.clip, controllersToEffectors[scene.controller], scene.controller, false));
+scene.metaData.streamingStrategy = BTO_STREAMING_STRATEGY.BTOSS;
+var sampled = StudioExport.GetAnimationCommandString(scene.clip, controllersToEffectors[scene.controller], scene.controller, false).dataResults;
+Console.WriteLine("sampled at " + scene.metaData.instantOnlyTargetHz + " Hz: " + sampled.Count + " instant commands, at 500 ms: " + string.Join(" ", sampled.Where(result => result.animationStartTime == 500).Select(result => result.animationDataString.Trim())));
+scene.metaData.streamingStrategy = BTO_STREAMING_STRATEGY.CURVES;
 
+Console.WriteLine("== The Wrist Motor moves onto a relay peer of the Arm Controller ==");
+scene.AddWristRelayPeer(scene.controller);
 foreach (StudioExportConfig.Format format in Enum.GetValues<StudioExportConfig.Format>())
 {
     Console.WriteLine("== Export as " + format + " ==");

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BotTangoSerial;
+using JalveVio.BotRoomLink;
 using JalveVio.Bottango;
 using JalveVio.Bottango.Articulation;
 using JalveVio.Bottango.Controllers;
@@ -11,7 +12,8 @@ using UnityEngine;
 
 /// <summary>
 /// Does the engine's part: a fresh scene with the editor's managers, and a small robot arm spawned
-/// through PartSpawner, arranged with ReparentPart, on one serial controller, with one clip.
+/// through PartSpawner, arranged with ReparentPart, on one serial controller, with one clip. The
+/// gripper follows the wrist, and a control scheme moves it live.
 /// </summary>
 public class RobotScene
 {
@@ -77,6 +79,8 @@ public class RobotScene
 
         scene.metaData = new SerialControllerMetaData() { Name = "Arm Controller", effectors = { scene.shoulderMotor, scene.elbowMotor, scene.wristMotor, scene.gripper } };
         SerialCommsManager.Instance.AddController(scene.controller, scene.metaData);
+        new MovementPostProcessor(scene.wristMotor, scene.gripper);
+        ControlSchemeManager.Instance.controlSchemes.Add(new ControlScheme() { controlMaps = { new ControlMap_Movement(scene.gripper) } });
 
         // Two seconds at 30 frames a second; the shoulder and elbow start together.
         scene.clip = new BotAnimationClip() { name = "Wave", durationInFrames = 60, FPS = 30 };
@@ -94,6 +98,23 @@ public class RobotScene
         MovementAnimationTrack track = new MovementAnimationTrack() { animatable = animatable, curves = new List<MovementCurve>(curves) };
         clip.animationTracks.Add(track);
         return track;
+    }
+
+    /// <summary>
+    /// Moves the Wrist Motor onto a relay peer of the bridge, which reaches it at MAC 0A:0B:0C.
+    /// </summary>
+    public SerialController AddWristRelayPeer(SerialController bridge)
+    {
+        metaData.RemoveEffector(wristMotor);
+        controller.RemoveEffector(wristMotor.GetSerialEffector());
+        SerialController peer = new SerialController();
+        SerialCommsManager.Instance.AddController(peer, new SerialControllerMetaData()
+        {
+            Name = "Wrist Peer",
+            effectors = { wristMotor },
+            communicationTypeMetaData = new SerialCommunicationType_RelayPeer_MetaData() { bridgeController = bridge, sharedSerialAPIMetadata = { lastRecievedMACAddress = new byte[] { 10, 11, 12 } } }
+        });
+        return peer;
     }
 
     public StudioExportConfig ExportConfig(StudioExportConfig.Format format, bool loop)

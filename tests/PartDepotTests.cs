@@ -178,27 +178,25 @@ public class PartDepotTests
         Spawn(mixer, rest);
         MovementAnimationTrack internalTrack = scene.AddTrack(mixer);
         internalTrack.targetPose = scene.wave;
-        ControlScheme scheme = new ControlScheme();
+        ControlScheme scheme = ControlSchemeManager.Instance.controlSchemes[0];
         ControlMap_DimensionalMovement mixerMap = new ControlMap_DimensionalMovement(mixer) { submaps = { new ControlMap_Movement(null) } };
-        ControlMap_Movement elbowMap = new ControlMap_Movement(scene.elbow);
-        scheme.controlMaps.AddRange(new ILiveControlMap[] { mixerMap, elbowMap });
-        ControlSchemeManager.Instance.controlSchemes.Add(scheme);
+        ILiveControlMap gripperMap = scheme.controlMaps[0];
+        scheme.controlMaps.Insert(0, mixerMap);
         PhysicsChain chain = new PhysicsChain();
         new PhysicsChainNode(chain, scene.elbow);
-        new MovementPostProcessor(scene.wristMotor, scene.elbowMotor);
-        var elbowSerialEffector = scene.elbowMotor.GetSerialEffector();
-        Select(scene.shoulder, scene.wave);
+        var gripperSerialEffector = scene.gripper.GetSerialEffector();
+        Select(scene.shoulder, scene.wave, scene.gripper);
 
-        scene.depot.DeleteParts(new List<Part>() { scene.shoulder, scene.wave }, true);
+        scene.depot.DeleteParts(new List<Part>() { scene.shoulder, scene.wave, scene.gripper }, true);
 
-        var deleted = new List<Part>() { scene.shoulder, scene.elbow, scene.hand, scene.elbowMotor, scene.wave };
+        var deleted = new List<Part>() { scene.shoulder, scene.elbow, scene.hand, scene.elbowMotor, scene.wave, scene.gripper };
         Assert.Empty(scene.depot.GetAllParts().Intersect(deleted));
         Assert.True(scene.elbow.partView == null);
         Assert.Equal(deleted, events.OfType<UIEvent_PartsDestroyed>().Single().parts);
         Assert.Empty(scene.shoulderMotor.jointLinks);
         Assert.Null(scene.shoulder.motorLink);
-        Assert.DoesNotContain(scene.elbowMotor, scene.metaData.effectors);
-        Assert.DoesNotContain(elbowSerialEffector, scene.controller.effectors);
+        Assert.DoesNotContain(scene.gripper, scene.metaData.effectors);
+        Assert.DoesNotContain(gripperSerialEffector, scene.controller.effectors);
         Assert.Empty(scene.wristMotor.postProcessorsAsLeader);
         Assert.Empty(chain.nodes);
         Assert.Null(scene.arm.rootJoint);
@@ -221,9 +219,9 @@ public class PartDepotTests
         Assert.Equal(new[] { 0, 0 }, state.motorLinksToOriginalIndex.Values);
         Assert.Equal(4, state.removedTracks[internalTrack]);
         Assert.Equal(0, state.removedSubmapsWithOriginalIndex.Values.Single());
-        Assert.Equal((scheme, 1), state.deletedControlMaps[elbowMap]);
+        Assert.Equal((scheme, 1), state.deletedControlMaps[gripperMap]);
         Assert.Equal(0, state.poseReferencesToBlendWeightPoints[scene.blend].Single().indexInPoseBlend);
-        Assert.Equal(new List<Part>() { scene.shoulder, scene.wave }, ((PartSelectionCommandState)undo.commandStates[1]).oldSelection);
+        Assert.Equal(new List<Part>() { scene.shoulder, scene.wave, scene.gripper }, ((PartSelectionCommandState)undo.commandStates[1]).oldSelection);
     }
 
     [Fact]

@@ -4,7 +4,6 @@ using BotTangoSerial;
 using JalveVio.Bottango;
 using JalveVio.Bottango.Articulation;
 using JalveVio.Bottango.Movement;
-using JalveVio.BotRoomLink;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -13,23 +12,6 @@ public class StudioExportTests
     readonly RobotScene scene = RobotScene.Build();
 
     List<IHardwareEffector> ArmEffectors => new List<IHardwareEffector>() { scene.shoulderMotor, scene.elbowMotor, scene.wristMotor };
-
-    /// <summary>
-    /// Moves the Wrist Motor onto a relay peer of the bridge, which reaches it at MAC 0A:0B:0C.
-    /// </summary>
-    SerialController AddWristRelayPeer(SerialController bridge)
-    {
-        scene.metaData.RemoveEffector(scene.wristMotor);
-        scene.controller.RemoveEffector(scene.wristMotor.GetSerialEffector());
-        SerialController peer = new SerialController();
-        SerialCommsManager.Instance.AddController(peer, new SerialControllerMetaData()
-        {
-            Name = "Wrist Peer",
-            effectors = { scene.wristMotor },
-            communicationTypeMetaData = new SerialCommunicationType_RelayPeer_MetaData() { bridgeController = bridge, sharedSerialAPIMetadata = { lastRecievedMACAddress = new byte[] { 10, 11, 12 } } }
-        });
-        return peer;
-    }
 
     static string[] Lines(string text) => text.Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
 
@@ -144,7 +126,7 @@ public class StudioExportTests
     {
         SerialController hub = new SerialController();
         SerialCommsManager.Instance.AddController(hub, new SerialControllerMetaData() { Name = "Hub" });
-        SerialController peer = AddWristRelayPeer(hub);
+        SerialController peer = scene.AddWristRelayPeer(hub);
         StudioExportConfig config = scene.ExportConfig(StudioExportConfig.Format.sd, false);
         var controllersToEffectors = StudioExport.GetDriversAndEffectorsForAnimations(config.GetSelectedClips());
         Assert.Equal(new[] { scene.controller, hub, peer }, controllersToEffectors.Keys);
@@ -166,7 +148,7 @@ public class StudioExportTests
     /// </summary>
     Dictionary<string, string> ExportWithRelayPeer(StudioExportConfig.Format format)
     {
-        AddWristRelayPeer(scene.controller);
+        scene.AddWristRelayPeer(scene.controller);
         return StudioExport.Build(scene.ExportConfig(format, true)).GetFiles();
     }
 

@@ -9,14 +9,12 @@ namespace BotTangoSerial
     public class ExecutableCommand_BottangoSerialAPISyncWrapper : ExecutableCommand_BottangoSerialAPI, ISyncronizableExecutableCommandBase
     {
         public readonly string name;
-        public readonly CommandIntent_SyncronizedCurveCommandWrapper intent;
         public readonly List<ExecutableCommand_BottangoSerialAPI> commands = new List<ExecutableCommand_BottangoSerialAPI>();
         public string postSplitRaw => Raw;
 
         public ExecutableCommand_BottangoSerialAPISyncWrapper(string name, CommandIntent_SyncronizedCurveCommandWrapper intent) : base("")
         {
             this.name = name;
-            this.intent = intent;
         }
 
         public void AddCommand(ExecutableCommand_BottangoSerialAPI command)

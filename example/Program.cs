@@ -12,6 +12,7 @@ using JalveVio.Core;
 // what each returns.
 RobotScene scene = RobotScene.Build();
 PartDepot depot = scene.depot;
+JalveVio.Core.Events.EventsManager.Instance.AddListener(uiEvent => Console.WriteLine("  event: " + uiEvent.GetType().Name));
 
 string Names(IEnumerable<object> items) => "[" + string.Join(", ", items.Select(item => (item as Part)?.Name ?? "null")) + "]";
 
@@ -20,10 +21,13 @@ Console.WriteLine("parts: " + Names(depot.GetAllParts()));
 Console.WriteLine("motors: " + Names(depot.GetParts<Motor>()) + ", animatables: " + depot.GetAllAnimatables().Count);
 Console.WriteLine("top level: " + Names(depot.GetTopLevelParts()));
 Console.WriteLine("children of Base: " + Names(depot.GetAllChildParts(scene.robotBase)) + ", all: " + Names(depot.GetAllChildPartsRecursive(scene.robotBase)));
-Console.WriteLine("parents of Hand, root first: " + Names(depot.GetAllParentsInDecendingOrderOfPart(scene.hand)) + ", nearest joint: " + depot.GetNearestPartParentOfType<ArticulationJoint>(scene.hand).Name);
+Console.WriteLine("parents of Hand, root first: " + Names(depot.GetAllParentsInDecendingOrderOfPart(scene.hand)) + ", nearest first: " + Names(depot.GetAllParentsInAscendingOrderOfPart(scene.hand)) + ", nearest joint: " + depot.GetNearestPartParentOfType<ArticulationJoint>(scene.hand).Name);
 Console.WriteLine("Elbow local position: " + scene.elbow.partView.transform.localPosition.y + ", home: " + scene.elbow.homeLocalPosition.y + ", sibling index of Elbow Motor: " + depot.GetPartSiblingIndex(scene.elbowMotor));
 Console.WriteLine("top level of [Hand, Base]: " + Names(depot.GetAllTopLevelPartsFromListOfParts(new List<Part>() { scene.hand, scene.robotBase })) + ", shared parent of [Elbow, Elbow Motor]: " + depot.GetSharedParent(new List<Part>() { scene.elbow, scene.elbowMotor })?.Name);
 Console.WriteLine("part of Shoulder's view: " + depot.GetPart(scene.shoulder.partView.gameObject).Name + ", root animatable of Shoulder Motor: " + ((Part)depot.GetRootParentAnimatable(scene.shoulderMotor, true)).Name);
+depot.ReparentPart(scene.wristMotor, scene.robotBase);
+depot.SetPartSiblingIndex(scene.wristMotor, 0);
+Console.WriteLine("Wrist Motor under " + depot.GetPartParent(scene.wristMotor).Name + " at index " + depot.GetPartSiblingIndex(scene.wristMotor) + ", local y " + scene.wristMotor.partView.transform.localPosition.y + ", home y " + scene.wristMotor.homeLocalPosition.y);
 depot.HideAllParts();
 Console.WriteLine("hidden: Base active " + scene.robotBase.partView.gameObject.activeSelf + ", Hand active " + scene.hand.partView.gameObject.activeSelf);
 depot.UnhideAllParts();
@@ -82,3 +86,7 @@ foreach (StudioExportConfig.Format format in Enum.GetValues<StudioExportConfig.F
         Console.WriteLine("--- " + file.Key + "\n" + file.Value);
     }
 }
+
+Console.WriteLine("== Clear ==");
+depot.Clear();
+Console.WriteLine("parts: " + depot.GetAllParts().Count + ", top level: " + depot.GetTopLevelParts().Count);

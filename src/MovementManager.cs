@@ -7,7 +7,8 @@ public static class MovementManager
 {
     /// <summary>
     /// Curves to play together, lasting at least minimumDurationInMS: a driver whose last curve ends
-    /// sooner holds its end value with one more curve up to the minimum.
+    /// sooner holds its end value with one more curve up to the minimum. Nothing here plays a sequence,
+    /// so onComplete and onCancel are not called; exports read curvesToPlay.
     /// </summary>
     public class MovementSequence
     {

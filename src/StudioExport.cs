@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BotTangoSerial;
 using JalveVio.Bottango;
 using JalveVio.BotRoomLink;
@@ -50,7 +51,7 @@ public static class StudioExport
         }
 
         /// <summary>
-        /// Merging re-sorts the combined list, so the order of the two inputs does not matter.
+        /// Merging re-sorts the combined list; entries with equal keys keep this container's first.
         /// </summary>
         public void Merge(AnimationExportDataResultContainer mergeInContainer)
         {
@@ -60,19 +61,19 @@ public static class StudioExport
 
         /// <summary>
         /// Forced entries, the relay-registration commands, always sort before everything else; all
-        /// other entries sort by start time. List.Sort is not stable, so entries with equal keys
-        /// may change their relative order.
+        /// other entries sort by start time. The sort is stable, so entries with equal keys, such
+        /// as the lines of one split sync wrapper, keep their relative order.
         /// </summary>
         public void Sort()
         {
-            dataResults.Sort((a, b) => {
+            dataResults = dataResults.OrderBy(result => result, Comparer<AnimationExportDataResult>.Create((a, b) => {
                 if (a.forceAtStart && !b.forceAtStart)
                     return -1; // 'a' comes first
                 else if (!a.forceAtStart && b.forceAtStart)
                     return 1; // 'b' comes first
                 else
                     return a.animationStartTime.CompareTo(b.animationStartTime); // sort by animationStartTime otherwise
-            });
+            })).ToList();
         }
     }
 
@@ -405,7 +406,7 @@ public static class StudioExport
             if (uniqueNames.Contains(name))
             {
                 int index = 1;
-                string toFormat = name + "{0}";
+                string toFormat = name.Replace("{", "{{").Replace("}", "}}") + "{0}";
                 string indexedName = string.Format(toFormat, index);
                 while (uniqueNames.Contains(indexedName))
                 {

@@ -102,7 +102,7 @@ public class StudioExportTests
     }
 
     [Fact]
-    public void NamesAreMadeUniqueAndMergedResultsPutForcedEntriesFirst()
+    public void NamesAreMadeUniqueAndMergedResultsPutForcedEntriesFirstAndKeepEqualTimesInOrder()
     {
         var controllers = new List<SerialController>() { scene.controller };
         foreach (string name in new[] { "Arm Controller1", "Arm Controller" })
@@ -119,6 +119,13 @@ public class StudioExportTests
         mergedIn.AddResult("early\n", 10, false);
         results.Merge(mergedIn);
         Assert.Equal("forced\nearly\nlate\n", results.ToString());
+
+        // The sync lines of one split wrapper share their start time and keep the order handed out.
+        var splitLines = Enumerable.Range(0, 20).Select(part => $"sS,part {part}\n").ToList();
+        var split = new StudioExport.AnimationExportDataResultContainer();
+        splitLines.ForEach(line => split.AddResult(line, 1000, false));
+        split.Merge(new StudioExport.AnimationExportDataResultContainer());
+        Assert.Equal(string.Concat(splitLines), split.ToString());
     }
 
     [Fact]

@@ -365,7 +365,7 @@ namespace JalveVio.Bottango.Articulation
             List<Part> topLevelParts = GetAllTopLevelPartsFromListOfParts(selectedParts);
 
             // Maps each original part to its clone, across all duplicated trees.
-            Dictionary<Part, Part> inputOutputRemapDepot = new Dictionary<Part, Part>();
+            Dictionary<Part, Part> inputOutputRemapDictionary = new Dictionary<Part, Part>();
 
             List<PartHolder> holders = new List<PartHolder>();
 
@@ -378,7 +378,7 @@ namespace JalveVio.Bottango.Articulation
                 {
                     // Dictionary.Add throws if the same original appears in two holders. The
                     // top-level reduction above keeps the trees disjoint.
-                    inputOutputRemapDepot.Add(key, dublicateRemapDictionary[key]);
+                    inputOutputRemapDictionary.Add(key, dublicateRemapDictionary[key]);
                 }
                 holders.Add(partHolder);
             }
@@ -388,7 +388,7 @@ namespace JalveVio.Bottango.Articulation
 
 
             //then repair the object references
-            foreach (Part key in inputOutputRemapDepot.Keys)
+            foreach (Part key in inputOutputRemapDictionary.Keys)
             {
                 //if this is the dupe of an ArticulationJoint who's motor is also a dupe, remap that reference. Otherwise reference the original motor as normal
                 if (key is ArticulationJoint)
@@ -399,17 +399,17 @@ namespace JalveVio.Bottango.Articulation
                         
                         Motor originalMotor = originalLink.motor;
                         Motor motorToReferenceInLink = originalMotor;
-                        if (inputOutputRemapDepot.ContainsKey(originalMotor))
+                        if (inputOutputRemapDictionary.ContainsKey(originalMotor))
                         {
-                            motorToReferenceInLink = inputOutputRemapDepot[originalMotor] as Motor;
+                            motorToReferenceInLink = inputOutputRemapDictionary[originalMotor] as Motor;
                         }
                         // Constructing the link is what attaches it. The result is not stored
                         // here.
-                        new MotorJointLink(inputOutputRemapDepot[key] as ArticulationJoint, motorToReferenceInLink);//create motor link to new dupe chain
+                        new MotorJointLink(inputOutputRemapDictionary[key] as ArticulationJoint, motorToReferenceInLink);//create motor link to new dupe chain
                     }
                 }
             }
-            foreach (Part key in inputOutputRemapDepot.Keys)
+            foreach (Part key in inputOutputRemapDictionary.Keys)
             {
                 //if this is the dupe of an IKChain, we want to remap these references
                 if (key is IKChain)
@@ -417,27 +417,27 @@ namespace JalveVio.Bottango.Articulation
                     ArticulationJoint root = (key as IKChain).rootJoint;
                     // The original's references are read and the clone's are reassigned, so the
                     // original IKChain keeps pointing at the original parts.
-                    if (root != null && inputOutputRemapDepot.ContainsKey(root)) (inputOutputRemapDepot[key] as IKChain).rootJoint = inputOutputRemapDepot[root] as ArticulationJoint;
+                    if (root != null && inputOutputRemapDictionary.ContainsKey(root)) (inputOutputRemapDictionary[key] as IKChain).rootJoint = inputOutputRemapDictionary[root] as ArticulationJoint;
                     Structure tip = (key as IKChain).TipPoint;
-                    if (tip != null && inputOutputRemapDepot.ContainsKey(tip)) (inputOutputRemapDepot[key] as IKChain).TipPoint = inputOutputRemapDepot[tip] as Structure;
+                    if (tip != null && inputOutputRemapDictionary.ContainsKey(tip)) (inputOutputRemapDictionary[key] as IKChain).TipPoint = inputOutputRemapDictionary[tip] as Structure;
                 }
             }
-            foreach (Part key in inputOutputRemapDepot.Keys)
+            foreach (Part key in inputOutputRemapDictionary.Keys)
             {
                 //if this is the dupe are children of a TargetPose
-                if (key is TargetPose && inputOutputRemapDepot[key] is TargetPose)
+                if (key is TargetPose && inputOutputRemapDictionary[key] is TargetPose)
                 {
-                    (inputOutputRemapDepot[key] as TargetPose).RemapAnimatablesAfterClone(inputOutputRemapDepot);
+                    (inputOutputRemapDictionary[key] as TargetPose).RemapAnimatablesAfterClone(inputOutputRemapDictionary);
                 }
             }
-            foreach (Part key in inputOutputRemapDepot.Keys)
+            foreach (Part key in inputOutputRemapDictionary.Keys)
             {
                 //if this is the dupe are children of a PoseBlend
                 if (key is PoseBlend)
                 {
                     PoseBlend originalPoseBlend = key as PoseBlend;
                     //don't remap reverse references we don't know about
-                    if (originalPoseBlend != null && inputOutputRemapDepot[originalPoseBlend] is PoseBlend)
+                    if (originalPoseBlend != null && inputOutputRemapDictionary[originalPoseBlend] is PoseBlend)
                     {
                         // A weight point is kept only if its target pose was also duplicated.
                         // Points whose pose stayed behind are dropped from the clone rather than
@@ -449,11 +449,11 @@ namespace JalveVio.Bottango.Articulation
                             TargetPose targetPose = null;
                             // Scans every key for each weight point. The cost is the product of
                             // weight points and duplicated parts.
-                            foreach (var subKey in inputOutputRemapDepot.Keys)
+                            foreach (var subKey in inputOutputRemapDictionary.Keys)
                             {
-                                if (subKey is TargetPose && subKey == blendWeightPoint.targetPose && inputOutputRemapDepot[subKey] is TargetPose)
+                                if (subKey is TargetPose && subKey == blendWeightPoint.targetPose && inputOutputRemapDictionary[subKey] is TargetPose)
                                 {
-                                    targetPose = inputOutputRemapDepot[subKey] as TargetPose;
+                                    targetPose = inputOutputRemapDictionary[subKey] as TargetPose;
                                 }
                             }
                             //only if we can properly link new data, clean previously removed references
@@ -462,12 +462,12 @@ namespace JalveVio.Bottango.Articulation
                                 newListToSet.Add(new PoseBlend.PoseBlendWeightPoint(targetPose, weightPointPosition));
                             }
                         }
-                        (inputOutputRemapDepot[originalPoseBlend] as PoseBlend).weightPoints = newListToSet;
+                        (inputOutputRemapDictionary[originalPoseBlend] as PoseBlend).weightPoints = newListToSet;
                         // One add event is sent per kept point, with its index in the new list, so
                         // listeners rebuild the clone's blend points in order.
                         for (int i = 0; i < newListToSet.Count; i++)
                         {
-                            EventsManager.Instance.SendEvent(new UIEvent_PoseBlendTargetPoseAdded(inputOutputRemapDepot[originalPoseBlend] as PoseBlend, newListToSet[i], i));
+                            EventsManager.Instance.SendEvent(new UIEvent_PoseBlendTargetPoseAdded(inputOutputRemapDictionary[originalPoseBlend] as PoseBlend, newListToSet[i], i));
                         }
                     }
                 }

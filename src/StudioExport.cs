@@ -508,7 +508,7 @@ public static class StudioExport
                                     {
                                         curveAtTime = serialCurve.StartTime;
                                     }
-                                    else if (serialCurve.StartTime != (long)curveAtTime)
+                                    else if (serialCurve.StartTime != curveAtTime)
                                     {
                                         Debug.LogError("Mismatched sync curve time error");
                                     }
